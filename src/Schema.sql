@@ -15,11 +15,12 @@ CREATE TABLE Draw_SrvDetails (id int IDENTITY PRIMARY KEY, srv_name nvarchar(50)
     srv_dateProcessed nvarchar(17), srv_TreatedBy int, priority int)
 CREATE TABLE Transactions (TranSimID nvarchar(50), SenderID int, Status nvarchar(20), Type nvarchar(50), TimeStampTreated nvarchar(15))
 
+-- the SMS password is "drawsim-sms", encrypted by clsEncryption
 -- a daily draw at 10:00 of 3 winners; copies idle for 5 minutes are switched over
 INSERT INTO Draw_Config (Hour, isDaily, isWeekly, isMonthly, Every, Value, LastDateTreated, LastIDRead, NumberOfWinner, srv_MsTimeDelay, srv_autoSwitch, srv_minutesToNotifyMaintenance)
     VALUES (10, '1', '0', '0', 1, 0, '20260101', 0, 3, 60000, '1', 5)
 INSERT INTO SystemIDs (LastDrawNo) VALUES (0)
 INSERT INTO SMS_Config (SMSSender, SMSUsername, SMSPassword, SMSSenderID)
-    VALUES ('http://127.0.0.1:8090/Soap/service/valsano', 'drawsim', 'PASSWORD', 'DrawSim')
+    VALUES ('http://127.0.0.1:8090/Soap/service/valsano', 'drawsim', 'DSOI6FjeqAHXK0s4vvOytDIvrdBuodqiyDJL6e+Pf8A=', 'DrawSim')
 INSERT INTO SysConfig (mobileNbrsToAlert) VALUES ('96170000001')
 INSERT INTO Draw_SrvDetails (srv_name, srv_status, srv_dateCreated, srv_dateProcessed, priority) VALUES ('DrawSimulator1', 'ON', '', '', 1)

@@ -1,6 +1,6 @@
 // Starts the stand-ins: "sql PORT" (SQL Server over PostgreSQL), "apply FILE" (runs a T-SQL file through the
-// SQL Server stand-in's engine) and "sms PORT" (the SMS gateway). PostgreSQL is reached through PGDATABASE,
-// PGHOST and PGUSER (default: drawsim on the local socket, as postgres).
+// SQL Server stand-in's engine) and "sms PORT USERNAME PASSWORD FILE" (the SMS gateway, writing the messages it
+// accepts to FILE). PostgreSQL is reached through PGHOST, PGUSER, PGPASSWORD and PGDATABASE.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,9 +10,8 @@ static class Program
 {
     static void Main(string[] args)
     {
-        string connectionString = "Host=" + (Environment.GetEnvironmentVariable("PGHOST") ?? "/var/run/postgresql")
-            + ";Username=" + (Environment.GetEnvironmentVariable("PGUSER") ?? "postgres")
-            + ";Database=" + (Environment.GetEnvironmentVariable("PGDATABASE") ?? "drawsim");
+        Func<string, string> env = Environment.GetEnvironmentVariable;
+        string connectionString = "Host=" + env("PGHOST") + ";Username=" + env("PGUSER") + ";Password=" + env("PGPASSWORD") + ";Database=" + env("PGDATABASE");
         switch (args[0])
         {
             case "sql":
@@ -28,6 +27,9 @@ static class Program
                 {
                     session.Execute(File.ReadAllText(args[1]), new Dictionary<string, object>(), result => Console.WriteLine(result.Count + " row(s)"));
                 }
+                break;
+            case "sms":
+                new SmsGateway(args[2], args[3], args[4]).Listen(int.Parse(args[1]));
                 break;
         }
     }
