@@ -134,7 +134,7 @@ namespace TorleVik
                     {
                         int days = (dateNow - Draw_Date).Days;
 
-                        if (days > draw_Config.Every)
+                        if (days >= draw_Config.Every)
                         {
                             function.InsertLogs("GenerateDraw", "Generating Draw on " + dateNow.ToString("yyyy-MM-dd") + "On Daily Basis Every " + draw_Config.Every + " Day(s)");
                             if (function.GenerateDraw())
