@@ -1,6 +1,6 @@
 // Stand-in for the SMS gateway: SOAP 1.1 RPC/encoded over HTTP on 127.0.0.1, answering unicast and broadcast.
 // It checks the AuthHeader against its own username and password, and writes each message it accepts as a
-// line of JSON (number, sender id, type, text, long-message octets) to its messages file.
+// line of JSON (operation, number, sender id, type, text, long-message octets) to its messages file.
 using System;
 using System.IO;
 using System.Linq;
@@ -94,6 +94,7 @@ class SmsGateway
                 File.AppendAllText(messagesFile, JsonSerializer.Serialize(new
                 {
                     id,
+                    operation,
                     number,
                     senderId = field("senderId"),
                     type = field("sms_type_id"),
