@@ -10,10 +10,6 @@ namespace TorleVik
         // AES-256 (CBC, PKCS7): the key is the SHA-256 of the key text, a random IV leads the cipher text, all in Base64.
         public string AesEncryptString(string plainText, string key)
         {
-            if (string.IsNullOrEmpty(plainText))
-            {
-                return plainText;
-            }
             using (Aes aes = CreateAes(key))
             {
                 aes.GenerateIV();

@@ -77,7 +77,7 @@ class TdsServer
                 }
             }
         }
-        catch (Exception e) when (e is IOException || e is InvalidDataException || e is SocketException)
+        catch (Exception e)
         {
             Console.WriteLine("connection closed: " + e.Message);
         }
