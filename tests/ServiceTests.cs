@@ -1,5 +1,8 @@
 using System;
+using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
+using System.ServiceProcess;
 using System.Timers;
 using TorleVik;
 using Xunit;
@@ -91,6 +94,15 @@ namespace Tests
             Db.Rows("UPDATE Draw_Config SET LastDateTreated = '20200101'");
             new Service().GenerateDraw();
             Assert.Empty(Db.Logs());
+        }
+
+        [Fact]
+        public void TheInstallerRegistersTheServiceUnderLocalSystem()
+        {
+            Assert.True(typeof(ProjectInstaller).GetCustomAttribute<RunInstallerAttribute>().RunInstaller);
+            var installers = new ProjectInstaller().Installers;
+            Assert.Equal("sKash_DrawSimulator", installers.OfType<ServiceInstaller>().Single().ServiceName);
+            Assert.Equal(ServiceAccount.LocalSystem, installers.OfType<ServiceProcessInstaller>().Single().Account);
         }
     }
 }
