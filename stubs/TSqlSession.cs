@@ -35,7 +35,7 @@ class TSqlSession : IDisposable
     // PostgreSQL folds names to lower case: result columns get back the spelling that the statement used
     readonly Dictionary<string, string> spellings = new Dictionary<string, string>();
     long lastCount;
-    public bool InTransaction;
+    bool inTransaction;
 
     public TSqlSession(string connectionString)
     {
@@ -66,7 +66,15 @@ class TSqlSession : IDisposable
     public void Transaction(string command)
     {
         Run(command, new List<object>());
-        InTransaction = command == "BEGIN";
+        inTransaction = command == "BEGIN";
+    }
+
+    public void RollbackOpenTransaction()
+    {
+        if (inTransaction)
+        {
+            Transaction("ROLLBACK");
+        }
     }
 
     void Run(TSqlStatement statement, Dictionary<string, object> variables, Action<TSqlResult> onResult)
@@ -165,6 +173,11 @@ class TSqlSession : IDisposable
             string text = token.Text;
             int after = next(i);
             string following = after <= last ? tokens[after].Text : "";
+            if (following == "." && (text.Equals("dbo", StringComparison.OrdinalIgnoreCase) || text.Equals("[dbo]", StringComparison.OrdinalIgnoreCase)))
+            {
+                i = after;
+                continue;
+            }
             switch (token.TokenType)
             {
                 case TSqlTokenType.WhiteSpace:
@@ -176,11 +189,6 @@ class TSqlSession : IDisposable
                     continue;
                 case TSqlTokenType.QuotedIdentifier:
                     text = text.Substring(1, text.Length - 2).Replace("]]", "]");
-                    if (text.Equals("dbo", StringComparison.OrdinalIgnoreCase) && following == ".")
-                    {
-                        i = after;
-                        continue;
-                    }
                     spellings.TryAdd(text.ToLowerInvariant(), text);
                     sql.Append('"').Append(text.ToLowerInvariant().Replace("\"", "\"\"")).Append('"');
                     continue;
@@ -230,11 +238,6 @@ class TSqlSession : IDisposable
                     continue;
                 case TSqlTokenType.Convert:
                 case TSqlTokenType.Identifier:
-                    if (text.Equals("dbo", StringComparison.OrdinalIgnoreCase) && following == ".")
-                    {
-                        i = after;
-                        continue;
-                    }
                     if (text.Equals("output", StringComparison.OrdinalIgnoreCase))
                     {
                         // OUTPUT inserted.x, ... becomes RETURNING x, ... at the end of the statement

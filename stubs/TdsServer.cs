@@ -45,9 +45,9 @@ class TdsServer
                 while (Read(stream, out byte type, out bool reset, out byte[] message))
                 {
                     var output = new BinaryWriter(new MemoryStream(), Encoding.Unicode);
-                    if (reset && session != null && session.InTransaction)
+                    if (reset)
                     {
-                        session.Transaction("ROLLBACK");
+                        session?.RollbackOpenTransaction();
                     }
                     switch (type)
                     {
@@ -243,10 +243,7 @@ class TdsServer
         }
         catch (TSqlError e)
         {
-            if (session.InTransaction)
-            {
-                session.Transaction("ROLLBACK");
-            }
+            session.RollbackOpenTransaction();
             Console.WriteLine("error: " + e.Message);
             var body = new BinaryWriter(new MemoryStream(), Encoding.Unicode);
             body.Write(50000);
