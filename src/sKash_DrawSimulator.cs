@@ -30,7 +30,7 @@ namespace TorleVik
             catch (Exception err)
             {
                 Functions function = new Functions();
-                function.InsertErrorLogs("Error Log DrawSimulator", err.InnerException);
+                function.InsertErrorLogs("Error Log DrawSimulator", err);
             }
 
         }
@@ -44,7 +44,7 @@ namespace TorleVik
             }
             catch (System.Exception eop)
             {
-                function.InsertErrorLogs("Error Log OnStart", eop.InnerException);
+                function.InsertErrorLogs("Error Log OnStart", eop);
                 timer.Enabled = false;
             }
         }
@@ -58,7 +58,7 @@ namespace TorleVik
             }
             catch (System.Exception eop)
             {
-                function.InsertErrorLogs("Error Log OnStop", eop.InnerException);
+                function.InsertErrorLogs("Error Log OnStop", eop);
                 timer.Enabled = false;
             }
         }
@@ -79,7 +79,7 @@ namespace TorleVik
                 DBModel.Draw_Config draw_Config = db.MDraw_Config.FirstOrDefault();
                 if (draw_Config == null || draw_Config.srv_MsTimeDelay == 0)
                 {
-                    timer.Interval = timerTick;
+                    timer.Interval = Timers;
                     function.InsertLogs("ERROR", "Couldnt get Draw configuration-" +
                             "Didnt Run The Service " + " NEXT TICK = " + (timerTick + 1) + " IN " + timer.Interval + " ms");
                     timer.Enabled = true;
@@ -107,8 +107,8 @@ namespace TorleVik
             }
             catch (System.Exception eop)
             {
-                function.InsertErrorLogs("Error Log GenerateDraw Process", eop.InnerException);
-
+                function.InsertErrorLogs("Error Log GenerateDraw Process", eop);
+                timer.Enabled = true;
             }
 
         }
@@ -194,7 +194,7 @@ namespace TorleVik
             }
             catch (Exception err)
             {
-                function.InsertErrorLogs("Error Log WorkProcess", err.InnerException);
+                function.InsertErrorLogs("Error Log WorkProcess", err);
             }
 
         }

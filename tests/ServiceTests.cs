@@ -70,6 +70,16 @@ namespace Tests
             Assert.DoesNotContain("GenerateDraw", Db.Logs());
         }
 
+        [Fact]
+        public void TickThatFailsLogsTheErrorAndGoesOnTicking()
+        {
+            Db.Rows("UPDATE Draw_Config SET srv_MsTimeDelay = -1");
+            var service = new Service();
+            service.WorkProcess(null, null);
+            Assert.True(service.Timer.Enabled);
+            Assert.Single(Db.Rows("SELECT * FROM Modules_Logs WHERE FunctionName = 'Error Log GenerateDraw Process'"));
+        }
+
         [Theory]
         [InlineData("isDaily", 1, 0, 1, 0, true)]
         [InlineData("isDaily", 2, 0, 1, 0, false)]
