@@ -54,7 +54,7 @@ namespace TorleVik
                 if (LogError.ToUpper() == "TRUE")
                 {
                     MethodBase mb = exception.TargetSite;
-                    String methodName = mb.ReflectedType.Name;
+                    String methodName = mb?.ReflectedType.Name;
                     if (!(mb == null))
                     {
                         String methodName2 = mb.Name;
@@ -101,7 +101,7 @@ namespace TorleVik
             }
             catch (Exception ex)
             {
-                InsertErrorLogs("Error Log GetRandom", ex.InnerException);
+                InsertErrorLogs("Error Log GetRandom", ex);
                 return 0;
             }
         }
@@ -222,21 +222,23 @@ namespace TorleVik
                                         and TranSimID not in (select TranSimID from Transactions where Status = 'Reversed' and  type in ('WalletToWallet','WalletToPhone','WalletToMerchantPull','WalletToMerchantPush','WalletToPhiloshopic','WalletToMerchantOnline','WalletToMerchantOnlineSDK'))
                                         )";
 
-                SqlConnection myConnection = new SqlConnection(connection);
-                if (ValidQuery(command))
+                using (SqlConnection myConnection = new SqlConnection(connection))
                 {
-                    if (myConnection.State == System.Data.ConnectionState.Open)
-                    { myConnection.Close(); }
-                    myConnection.Open();
-                    SqlCommand myCommand = new SqlCommand(command, myConnection);
-                    myCommand.ExecuteReader();
-                    return true;
+                    if (ValidQuery(command))
+                    {
+                        if (myConnection.State == System.Data.ConnectionState.Open)
+                        { myConnection.Close(); }
+                        myConnection.Open();
+                        SqlCommand myCommand = new SqlCommand(command, myConnection);
+                        myCommand.ExecuteReader();
+                        return true;
+                    }
                 }
                 return false;
             }
             catch (Exception ex)
             {
-                InsertErrorLogs("ErrorLog ",ex.InnerException);
+                InsertErrorLogs("ErrorLog ",ex);
                 return false;
             }
         }
@@ -285,14 +287,16 @@ namespace TorleVik
         {
             try
             {
-                SqlConnection myConnection = new SqlConnection(connection);
-                SqlCommand myCommand = new SqlCommand(Query, myConnection);
-                if (myConnection.State == System.Data.ConnectionState.Open)
-                { myConnection.Close(); }
-                myConnection.Open();
-                myCommand.ExecuteNonQuery();
-                myConnection.Close();
-                return true;
+                using (SqlConnection myConnection = new SqlConnection(connection))
+                {
+                    SqlCommand myCommand = new SqlCommand(Query, myConnection);
+                    if (myConnection.State == System.Data.ConnectionState.Open)
+                    { myConnection.Close(); }
+                    myConnection.Open();
+                    myCommand.ExecuteNonQuery();
+                    myConnection.Close();
+                    return true;
+                }
             }
             catch (Exception ex)
             {
