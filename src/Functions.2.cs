@@ -128,7 +128,7 @@ namespace TorleVik
                 // Get the number of parts necessary. 
                 // 1 to 153, 154 to 306, 307 to 459, 460 to 612, 613 to 765, 766 to 918
                 // Get the number of messages necessary to send (up to 6 max)
-                sParts = Math.Ceiling((theLength / (double)153)).ToString();
+                sParts = Math.Ceiling((Math.Min(theLength, 918) / (double)153)).ToString();
 
                 // Fill the buffers based on the length of the message
                 // The buffers will be appended to the correct octet string
@@ -263,7 +263,7 @@ namespace TorleVik
                 // Part 6 (If necessary)
                 if (strMessage.Length > 765) //if the length is greater than 765 it needs to be seperated  
                 {
-                    for (int k = 766; k <= strMessage.Length; k++) //loop through set of 766 - 918
+                    for (int k = 766; k <= Math.Min(strMessage.Length, 918); k++) //loop through set of 766 - 918
                     {
                         i = strMessage.Substring(k - 1, 1);
                         j = Strings.Asc(i);
