@@ -18,7 +18,6 @@ namespace TorleVik
                 clsEncryption cs = new clsEncryption();
                 bool RandomSenderModeIsON = true;
                 bool ReturnResult = false;
-                Functions l = new Functions();
                 DataContext db = new DataContext();
                 SMS_Config SMSConfig = db.MSMS_Config.FirstOrDefault();
                 SysConfig Config = db.MSysConfig.FirstOrDefault();
@@ -47,7 +46,7 @@ namespace TorleVik
                     }
                     else
                     {
-                        sms.unicodeMessage = l.GetLongMessage(Message);
+                        sms.unicodeMessage = GetLongMessage(Message);
                         sms.sms_type_id = "2";
                     }
 
@@ -286,8 +285,7 @@ namespace TorleVik
             }
             catch (Exception ex)
             {
-                Functions l = new Functions();
-                l.InsertLogs("GetLongMessage", "Error occured GetLongMessage " + ex.Message);
+                InsertLogs("GetLongMessage", "Error occured GetLongMessage " + ex.Message);
                 return "";
             }
         }

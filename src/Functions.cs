@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 using System.Globalization;
 using System.Linq;
 using System.Net.Security;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
@@ -42,8 +41,7 @@ namespace TorleVik
             }
             catch (Exception ex)
             {
-                Functions l = new Functions();
-                l.InsertErrorLogs("Error Log", ex);
+                InsertErrorLogs("Error Log", ex);
                 return false;
             }
         }
@@ -53,13 +51,6 @@ namespace TorleVik
             {
                 if (LogError.ToUpper() == "TRUE")
                 {
-                    MethodBase mb = exception.TargetSite;
-                    String methodName = mb?.ReflectedType.Name;
-                    if (!(mb == null))
-                    {
-                        String methodName2 = mb.Name;
-                    }
-
                     DataContext db = new DataContext();
                     Modules_Logs log = new Modules_Logs();
                     string time = DateTime.Now.ToString("yyMMddHHmmss");
@@ -95,8 +86,7 @@ namespace TorleVik
                         rng.GetBytes(buffer);
                         value = BitConverter.ToUInt32(buffer, 0);
                     } while (value >= limit);
-                    int month = (int)(value % (uint)Count);
-                    return month;
+                    return (int)(value % (uint)Count);
                 }
             }
             catch (Exception ex)
@@ -111,7 +101,6 @@ namespace TorleVik
             {
                 GetUserList();
                 DataContext db = new DataContext();
-                DateTime DateNow = DateTime.Now;
                 Draw_Config Config = db.MDraw_Config.FirstOrDefault();
                 DateTime DateLastTreated = DateTime.ParseExact(Config.LastDateTreated, "yyyyMMdd", CultureInfo.InvariantCulture);
                 clsEncryption cs = new clsEncryption();
@@ -120,7 +109,7 @@ namespace TorleVik
                 List<Users_Draw> Draw = db.MUsers_Draw.Where(o => o.ID > Config.LastIDRead).ToList();
                 if (Draw.Count == 0)
                 {
-                    int LastIDR = Convert.ToInt32(Draw.OrderByDescending(x => x.ID).Select(x => x.ID).First());
+                    int LastIDR = Draw.OrderByDescending(x => x.ID).Select(x => x.ID).First();
                     Config.LastIDRead = LastIDR;
                     db.SaveChanges();
                     InsertLogs("GenerateDraw", "Updating LastIDRead due an Error to " + LastIDR);
@@ -128,7 +117,7 @@ namespace TorleVik
                 }
                 else
                 {
-                    int LastIDRead = Convert.ToInt32(Draw.OrderByDescending(x => x.ID).Select(x => x.ID).First());
+                    int LastIDRead = Draw.OrderByDescending(x => x.ID).Select(x => x.ID).First();
                     int CurrentDraw = SID.LastDrawNo + 1;
 
                     InsertLogs("GenerateDraw", "Generating Draw No " + CurrentDraw);
@@ -278,8 +267,7 @@ namespace TorleVik
             }
             catch (Exception ex)
             {
-                Functions l = new Functions();
-                l.InsertErrorLogs("Error Log", ex);
+                InsertErrorLogs("Error Log", ex);
                 return false;
             }
         }
@@ -300,16 +288,14 @@ namespace TorleVik
             }
             catch (Exception ex)
             {
-                Functions l = new Functions();
-                l.InsertErrorLogs("Error Log", ex);
+                InsertErrorLogs("Error Log", ex);
                 return false;
             }
 
         }
         private string serializeToJSON(Object obj)
         {
-            string jsonString = JsonConvert.SerializeObject(obj);
-            return jsonString;
+            return JsonConvert.SerializeObject(obj);
         }
      
         public bool checkSrvMaintenanceAndProcess()
@@ -319,9 +305,8 @@ namespace TorleVik
             {
                 DataContext db = new DataContext();
                 var config = db.MDraw_Config.FirstOrDefault();
-                string resStr = "";
                 InsertLogs("checkSrvMaintenanceAndProcess", "START service name = " + srvName);
-                resStr = updateService("srv_dateProcessed", DateTime.Now.ToString("yyyyMMddHHmmssfff"));
+                string resStr = updateService("srv_dateProcessed", DateTime.Now.ToString("yyyyMMddHHmmssfff"));
                 if (resStr.Trim().ToLower().Equals("error") || resStr.Trim().ToLower().Equals("false"))
                 {
                     InsertLogs("ERROR", "Couldnt update dateProcessed for " + srvName);
