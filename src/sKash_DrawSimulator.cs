@@ -15,7 +15,7 @@ namespace TorleVik
 
         //local
         string isTrace = ConfigurationManager.AppSettings["isTrace"];
-        int Timers = Convert.ToInt32(WebConfigurationManager.AppSettings["Timer"]);
+        int timerInterval = Convert.ToInt32(WebConfigurationManager.AppSettings["Timer"]);
         int timerTick = Convert.ToInt16(ConfigurationManager.AppSettings["timerTick"]);
 
         public sKash_DrawSimulator()
@@ -24,12 +24,11 @@ namespace TorleVik
 
             try
             {
-                timer = new System.Timers.Timer(Timers);
+                timer = new System.Timers.Timer(timerInterval);
                 timer.Elapsed += new System.Timers.ElapsedEventHandler(this.WorkProcess);
             }
             catch (Exception err)
             {
-                Functions function = new Functions();
                 function.InsertErrorLogs("Error Log DrawSimulator", err);
             }
 
@@ -42,9 +41,9 @@ namespace TorleVik
                 timer.Enabled = true;
                 function.InsertLogs("GenerateDraw", "DrawSimulator Service Started");
             }
-            catch (System.Exception eop)
+            catch (System.Exception ex)
             {
-                function.InsertErrorLogs("Error Log OnStart", eop);
+                function.InsertErrorLogs("Error Log OnStart", ex);
                 timer.Enabled = false;
             }
         }
@@ -56,9 +55,9 @@ namespace TorleVik
                 timer.Enabled = false;
                 function.InsertLogs("GenerateDraw", "DrawSimulator Service Stoped");
             }
-            catch (System.Exception eop)
+            catch (System.Exception ex)
             {
-                function.InsertErrorLogs("Error Log OnStop", eop);
+                function.InsertErrorLogs("Error Log OnStop", ex);
                 timer.Enabled = false;
             }
         }
@@ -79,7 +78,7 @@ namespace TorleVik
                 DBModel.Draw_Config draw_Config = db.MDraw_Config.FirstOrDefault();
                 if (draw_Config == null || draw_Config.srv_MsTimeDelay == 0)
                 {
-                    timer.Interval = Timers;
+                    timer.Interval = timerInterval;
                     function.InsertLogs("ERROR", "Couldnt get Draw configuration-" +
                             "Didnt Run The Service " + " NEXT TICK = " + (timerTick + 1) + " IN " + timer.Interval + " ms");
                     timer.Enabled = true;
@@ -105,9 +104,9 @@ namespace TorleVik
                             " NEXT TICK = " + (timerTick + 1) + " IN " + timer.Interval + " ms");
                 timer.Enabled = true;
             }
-            catch (System.Exception eop)
+            catch (System.Exception ex)
             {
-                function.InsertErrorLogs("Error Log GenerateDraw Process", eop);
+                function.InsertErrorLogs("Error Log GenerateDraw Process", ex);
                 timer.Enabled = true;
             }
 
@@ -172,9 +171,9 @@ namespace TorleVik
 
                     if (draw_Config.isMonthly)
                     {
-                        int days = (dateNow.Year - Draw_Date.Year) * 12 + dateNow.Month - Draw_Date.Month;
+                        int months = (dateNow.Year - Draw_Date.Year) * 12 + dateNow.Month - Draw_Date.Month;
 
-                        if (days >= draw_Config.Every)//every x month
+                        if (months >= draw_Config.Every)//every x month
                         {
                             if (dateNow.Day == draw_Config.Value) //day of the Month
                             {
